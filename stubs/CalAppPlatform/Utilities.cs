@@ -25,7 +25,7 @@ namespace CalAppPlatform
     {
         public static void ReportError(object sender, int error, string message)
         {
-            AppLogger.WriteStatusMessage(sender.GetType().Name + " error " + error + " " + message);
+            AppLogger.WriteStatusMessage(sender.GetType().Name + ": device error " + error + (message == "" ? "" : ", " + message));
         }
 
         public static void ReportErrorAsync(object sender, int error)
