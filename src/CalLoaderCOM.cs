@@ -56,7 +56,12 @@ namespace CalWinCOM
 
         public bool LicenseAdd(string license, string serialNumber)
         {
-            return loader.LicenseAdd(license, serialNumber) == 1;
+            bool added = loader.LicenseAdd(license, serialNumber) == 1;
+            if (added)
+            {
+                OnLicenseChange();
+            }
+            return added;
         }
         public string LicenseEnum(string serialNumber)
         {
@@ -65,6 +70,7 @@ namespace CalWinCOM
         public void LicenseErase(string serialNumber)
         {
             loader.LicenseErase(serialNumber);
+            OnLicenseChange();
         }
         public string LicenseInformation(string serialNumber)
         {
