@@ -25,6 +25,8 @@ namespace CalWinCOM.Tests
 
         public string InFolder(string name) => Path.Combine(Folder, name);
         public IHardwareFactorySource Factory => Bootstrapper.FactorySource;
+        public ICalMeter Meter(int meterTypeID = 3, string dll = "meter.dll") => Factory.GetMeter(7, new MeterDeviceInfo { MeterTypeID = meterTypeID, Dll = dll });
+        public ICalSource Source(int hardwareID = 2) => Factory.GetSource(new SourceHardwareInit { HadwareID = hardwareID, Socket = true, IP = "127.0.0.1" });
 
         public void Dispose() => Directory.Delete(Folder, true);
     }
