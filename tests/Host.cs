@@ -28,6 +28,25 @@ namespace CalWinCOM.Tests
         public ICalMeter Meter(int meterTypeID = 3, string dll = "meter.dll") => Factory.GetMeter(7, new MeterDeviceInfo { MeterTypeID = meterTypeID, Dll = dll });
         public ICalSource Source(int hardwareID = 2) => Factory.GetSource(new SourceHardwareInit { HadwareID = hardwareID, Socket = true, IP = "127.0.0.1" });
 
+        /// <summary>
+        /// What the action writes to standard error, where the platform logs and reports errors.
+        /// </summary>
+        public static string Errors(Action action)
+        {
+            TextWriter standardError = Console.Error;
+            var errors = new StringWriter();
+            Console.SetError(errors);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
+            return errors.ToString();
+        }
+
         public void Dispose() => Directory.Delete(Folder, true);
     }
 }

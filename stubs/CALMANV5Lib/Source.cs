@@ -58,6 +58,10 @@ namespace CALMANV5Lib
     public class SourceClass : Device, Source
     {
         public static readonly Connector Connecting = new Connector();
+        /// <summary>
+        /// The latest ANSI command as the native side took it, for the tests.
+        /// </summary>
+        public static string LastANSI { get; private set; }
         static readonly Dictionary<string, double[]> Colours = new Dictionary<string, double[]>
         {
             { "White", new double[] { 1, 1, 1 } }, { "Red", new double[] { 1, 0, 0 } }, { "Green", new double[] { 0, 1, 0 } },
@@ -142,6 +146,7 @@ namespace CALMANV5Lib
         {
             if (command != "ANSI" || rows < 1 || cols < 1)
                 return Fail(Bench.BadArgument, "unknown command " + command);
+            LastANSI = command + " rows " + rows + " cols " + cols + " inverse " + isInverse;
             double level = ((rows / 2 + cols / 2) % 2 == 0) != (isInverse != 0) ? 1 : 0;
             return Show(level, level, level, false, false);
         }
