@@ -400,7 +400,7 @@ namespace CalWinCOM
 
             if (result != 1 || crashed)
                 DllMessages.ReportErrorAsync(this, LastError);
-            return result == 0;
+            return result == 1;
         }
 
         /// <summary>
