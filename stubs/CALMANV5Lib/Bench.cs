@@ -73,6 +73,23 @@ namespace CALMANV5Lib
             return 1;
         }
 
+        /// <summary>
+        /// Every licence is refused.
+        /// </summary>
+        public int License(string key) => Fail(Bench.Refused, "licence refused");
+
+        /// <summary>
+        /// Startup for every kind: it needs something loaded, and fails when cancelled.
+        /// </summary>
+        protected int Start(Connector connecting, bool loaded, int port, Action started)
+        {
+            if (!loaded)
+                return Fail(Bench.NotReady, "nothing loaded");
+            if (!connecting.Start(port))
+                return Fail(Bench.Cancelled, "connect cancelled");
+            return Ok(started);
+        }
+
         public class Connector
         {
             int starting;

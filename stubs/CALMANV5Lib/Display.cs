@@ -231,17 +231,8 @@ namespace CALMANV5Lib
             return Ok(() => this.ip = ip);
         }
 
-        public int Startup(int port)
-        {
-            if (ip == null)
-                return Fail(Bench.NotReady, "nothing loaded");
-            if (!Connecting.Start(port))
-                return Fail(Bench.Cancelled, "connect cancelled");
-            this.port = port;
-            return Ok(() => connected = true);
-        }
+        public int Startup(int port) => Start(Connecting, ip != null, port, () => { this.port = port; connected = true; });
 
-        public int License(string key) => Fail(Bench.Refused, "licence refused");
         public int LicenseClient(string serialNumber) => Fail(Bench.Refused, "licence refused");
         public int Shutdown() => Ok(() => connected = false);
         public int Unload() => Ok(() => ip = null);

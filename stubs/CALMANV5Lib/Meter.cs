@@ -115,17 +115,7 @@ namespace CALMANV5Lib
         public int Create(int meterTypeID) => meterTypeID < 0 ? Fail(Bench.BadArgument, "no meter type " + meterTypeID) : Ok(() => type = meterTypeID);
         public int Load(string driver) => type < 0 || string.IsNullOrEmpty(driver) ? Fail(Bench.BadArgument, "no driver") : Ok(() => this.driver = driver);
 
-        public int Startup(int port)
-        {
-            if (driver == null)
-                return Fail(Bench.NotReady, "no driver loaded");
-            if (!Connecting.Start(port))
-                return Fail(Bench.Cancelled, "connect cancelled");
-            this.port = port;
-            return Ok(() => started = true);
-        }
-
-        public int License(string key) => Fail(Bench.Refused, "licence refused");
+        public int Startup(int port) => Start(Connecting, driver != null, port, () => { this.port = port; started = true; });
         public int Shutdown() => Ok(() => started = false);
         public int Unload() => Ok(() => driver = null);
         public int Destroy() => Ok(() => type = -1);

@@ -81,17 +81,8 @@ namespace CALMANV5Lib
         public int Create(int hardwareID) => hardwareID < 0 ? Fail(Bench.BadArgument, "no source " + hardwareID) : Ok(() => hardware = hardwareID);
         public int Load(string target) => hardware < 0 || string.IsNullOrEmpty(target) ? Fail(Bench.BadArgument, "nothing to load") : Ok(() => this.target = target);
 
-        public int Startup(int port)
-        {
-            if (target == null)
-                return Fail(Bench.NotReady, "nothing loaded");
-            if (!Connecting.Start(port))
-                return Fail(Bench.Cancelled, "connect cancelled");
-            serial = (port & 0xFFFF) != 0;
-            return Ok(() => connected = true);
-        }
+        public int Startup(int port) => Start(Connecting, target != null, port, () => { serial = (port & 0xFFFF) != 0; connected = true; });
 
-        public int License(string key) => Fail(Bench.Refused, "licence refused");
 
         /// <summary>
         /// Throws for a source that was never created, as a released native object does.
