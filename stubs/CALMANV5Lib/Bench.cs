@@ -67,6 +67,8 @@ namespace CALMANV5Lib
             return -1;
         }
 
+        protected static int Is(bool value) => value ? 1 : 0;
+
         protected static int Ok(Action action)
         {
             action();

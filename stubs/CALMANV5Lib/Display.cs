@@ -190,7 +190,6 @@ namespace CALMANV5Lib
         /// </summary>
         Dictionary<string, double>[] Config => new[] { settings, controls, cms, lut1D };
 
-        static int Is(bool value) => value ? 1 : 0;
         double Setting([CallerMemberName] string key = null) => settings.TryGetValue(key, out double value) ? value : 0;
         int Set(string key, double value) => Ok(() => settings[key] = value);
         string Text([CallerMemberName] string key = null) => texts.TryGetValue(key, out string value) ? value : null;

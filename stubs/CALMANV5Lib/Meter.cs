@@ -109,7 +109,6 @@ namespace CALMANV5Lib
         int mode;
         readonly Dictionary<int, string> modes = new Dictionary<int, string> { { 0, "LCD" }, { 1, "CRT" }, { 2, "Projector" }, { 3, "Screen" } };
 
-        static int Is(bool value) => value ? 1 : 0;
         int NotStarted() => Fail(Bench.NotReady, "meter not started");
 
         public int Create(int meterTypeID) => meterTypeID < 0 ? Fail(Bench.BadArgument, "no meter type " + meterTypeID) : Ok(() => type = meterTypeID);

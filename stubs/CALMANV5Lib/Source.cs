@@ -76,7 +76,6 @@ namespace CALMANV5Lib
         readonly Dictionary<string, double> controls = new Dictionary<string, double>();
         readonly Dictionary<string, string> strings = new Dictionary<string, string>();
 
-        static int Is(bool value) => value ? 1 : 0;
 
         public int Create(int hardwareID) => hardwareID < 0 ? Fail(Bench.BadArgument, "no source " + hardwareID) : Ok(() => hardware = hardwareID);
         public int Load(string target) => hardware < 0 || string.IsNullOrEmpty(target) ? Fail(Bench.BadArgument, "nothing to load") : Ok(() => this.target = target);
