@@ -155,7 +155,8 @@ namespace CalWinCOM
             {
                 try
                 {
-                    // Only drops the reference; no native shutdown call is made.
+                    // Releases the native loader; no native shutdown call is made.
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(loader);
                     loader = null;
                 }
                 catch

@@ -37,17 +37,16 @@ namespace CalWinCOM
                 if (sourceInit.EXE)
                 {
                     toLoad = sourceInit.Dll;
+                    IsLocal = true;
                 }
                 else if (sourceInit.Socket)
                 {
                     toLoad = sourceInit.IP;
-                    // IsLocal is set only on the socket path, even though that path loads a
-                    // network address.
-                    IsLocal = true;
                 }
                 else
                 {
                     toLoad = sourceInit.Path;
+                    IsLocal = true;
                 }
 
                 int y = oSource.Load(toLoad);

@@ -13,14 +13,14 @@ namespace CalWinCOM.Tests
         public void Dispose() => host.Dispose();
 
         [Fact]
-        public void ASocketSourceConnectsLocallyButIsNotLicensed()
+        public void ASocketSourceConnectsOverTheNetworkButIsNotLicensed()
         {
             using (ICalSource source = host.Source())
             {
                 Assert.True(source.IsConnected);
                 Assert.False(source.IsLicensed);
-                Assert.True(source.IsLocal && source.IsSocket && source.IsAutomated);
-                Assert.False(source.IsEXE || source.IsSerial);
+                Assert.True(source.IsSocket && source.IsAutomated);
+                Assert.False(source.IsLocal || source.IsEXE || source.IsSerial);
                 Assert.Equal("Source 2 on 127.0.0.1", source.Name);
                 Assert.Equal("000000000002", source.Version);
                 Assert.Equal(2, source.SourceID);
@@ -33,8 +33,7 @@ namespace CalWinCOM.Tests
         {
             using (ICalSource exe = host.Factory.GetSource(new SourceHardwareInit { HadwareID = 4, EXE = true, Dll = "patterns.exe", Socket = true, IP = "127.0.0.1" }))
             {
-                Assert.True(exe.IsEXE);
-                Assert.False(exe.IsLocal);
+                Assert.True(exe.IsEXE && exe.IsLocal);
             }
             using (ICalSource serial = host.Factory.GetSource(new SourceHardwareInit { HadwareID = 5, Path = "generator", COMM = true, CommPort = 3, Addressable = true, CommGroup = 1, CommID = 2 }))
             {
