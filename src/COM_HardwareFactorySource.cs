@@ -32,21 +32,21 @@ namespace CalWinCOM
         /// </summary>
         public void CancelMeterConnect()
         {
-            Meter somethingWeird = new MeterClass();
-            somethingWeird.CancelConnect();
-            somethingWeird.Destroy();
+            Meter meter = new MeterClass();
+            meter.CancelConnect();
+            meter.Destroy();
         }
         public void CancelSourceConnect()
         {
-            Source somethingWeird = new SourceClass();
-            somethingWeird.CancelConnect();
-            somethingWeird.Destroy();
+            Source source = new SourceClass();
+            source.CancelConnect();
+            source.Destroy();
         }
         public void CancelDisplayConnect()
         {
-            Display somethingWeird = new DisplayClass();
-            somethingWeird.CancelConnect();
-            somethingWeird.Destroy();
+            Display display = new DisplayClass();
+            display.CancelConnect();
+            display.Destroy();
         }
 
         public string InventoryMetersUSB()
