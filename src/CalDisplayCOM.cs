@@ -135,7 +135,7 @@ namespace CalWinCOM
         /// <summary>
         /// The flag is inverted: fast update means the device does not report IsUpdate == 1.
         /// </summary>
-        public bool IsFastUpdate => oDisplay.IsUpdate == 1 ? false : true;
+        public bool IsFastUpdate => oDisplay.IsUpdate != 1;
         /// <summary>
         /// The device's LUT value is exposed under the name MemoryID. The setter sends the value on
         /// without checking it.
@@ -680,7 +680,7 @@ namespace CalWinCOM
         //hue
         public bool SetRedHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetRedHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetRedHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -690,7 +690,7 @@ namespace CalWinCOM
 
         public bool SetGreenHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetGreenHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetGreenHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -700,7 +700,7 @@ namespace CalWinCOM
 
         public bool SetBlueHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetBlueHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetBlueHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -710,7 +710,7 @@ namespace CalWinCOM
 
         public bool SetCyanHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetCyanHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetCyanHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -720,7 +720,7 @@ namespace CalWinCOM
 
         public bool SetMagentaHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetMagentaHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetMagentaHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -730,7 +730,7 @@ namespace CalWinCOM
 
         public bool SetYellowHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetYellowHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetYellowHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -740,7 +740,7 @@ namespace CalWinCOM
 
         public bool SetWhiteHue(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetWhiteHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetWhiteHue(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -800,7 +800,7 @@ namespace CalWinCOM
         //saturation
         public bool SetRedSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetRedSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetRedSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -810,7 +810,7 @@ namespace CalWinCOM
 
         public bool SetGreenSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetGreenSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetGreenSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -820,7 +820,7 @@ namespace CalWinCOM
 
         public bool SetBlueSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetBlueSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetBlueSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -830,7 +830,7 @@ namespace CalWinCOM
 
         public bool SetCyanSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetCyanSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetCyanSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -840,7 +840,7 @@ namespace CalWinCOM
 
         public bool SetMagentaSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetMagentaSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetMagentaSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -850,7 +850,7 @@ namespace CalWinCOM
 
         public bool SetYellowSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetYellowSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetYellowSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);
@@ -860,7 +860,7 @@ namespace CalWinCOM
 
         public bool SetWhiteSaturation(double value, bool updateNow)
         {
-            bool ret = (this.oDisplay.SetWhiteSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS); ;
+            bool ret = (this.oDisplay.SetWhiteSaturation(value, (short)(updateNow == true ? 1 : 0)) == SUCCESS);
             if (!ret)
             {
                 DllMessages.ReportErrorAsync(this, this.oDisplay.LastError);

@@ -43,7 +43,7 @@ namespace CalWinCOM
             int result = loader.LoadV4(theLoader.FullName, userName);
             // Any result other than 1 throws, because this loader is the platform's entry point
             // and nothing works without it.
-            if (result != (int)1)
+            if (result != 1)
             {
                 throw new ArgumentException(string.Format("Loader failed, last error: {0} |Loader Location: {1} |User Name: {2}", result, calLoaderFullPath, userName));
             }

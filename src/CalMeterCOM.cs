@@ -64,7 +64,7 @@ namespace CalWinCOM
                 // reaches a driver that may not be loaded.
                 oMeter.EnableSound(1);
                 // Reads IsUserSync once and discards the value; only the read itself takes effect.
-                var tempVal = oMeter.IsUserSync;
+                _ = oMeter.IsUserSync;
             }
             else //could not create
             {

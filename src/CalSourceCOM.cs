@@ -26,8 +26,7 @@ namespace CalWinCOM
 
             oSource = new SourceClass();
 
-            int x = -1;
-            x = oSource.Create(sourceInit.HadwareID);
+            int x = oSource.Create(sourceInit.HadwareID);
 
             if (x == 1) //success
             {

@@ -37,9 +37,7 @@ namespace CalWinCOM
         {
             myUIRT = new UIRTClass();
 
-            int x = -1;
-
-            x = myUIRT.Create();
+            int x = myUIRT.Create();
             if (x == 1) //success
             {
                 // connected stays false if Create returns anything but 1; the other members still
